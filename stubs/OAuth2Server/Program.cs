@@ -64,12 +64,13 @@ public static class StandIn
 
     /// <summary>
     /// Makes a self-signed certificate for localhost and adds it to the current user's root store,
-    /// which .NET's HttpClient trusts in this process and others.
+    /// which .NET's HttpClient trusts in this process and others. Each one gets a subject of its own,
+    /// since chain building picks a root by subject and would find an older one first.
     /// </summary>
     private static X509Certificate2 TrustedLocalhostCertificate()
     {
         using var key = RSA.Create(2048);
-        var request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var request = new CertificateRequest($"CN=localhost, OU=OAuth2 stand-in {Guid.NewGuid():N}", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
         var names = new SubjectAlternativeNameBuilder();
         names.AddDnsName("localhost");
         request.CertificateExtensions.Add(names.Build());
