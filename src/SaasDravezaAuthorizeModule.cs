@@ -33,11 +33,10 @@ namespace Saas.Draveza.OAuth2
             var options = IocManager.Resolve<SaasDravezaAuthorizeOptions>();
 
             // Colons turn "Draveza.Oauth2.ClientId" into the section path
-            // "Draveza:Oauth2:ClientId". A missing key yields null, which replaces the
-            // constructor's default.
-            options.ClientId = _appConfiguration[SaasDravezaAuthorizeOptions.Oauth2ClientId.Replace(".", ":")];
-            options.ClientSecret = _appConfiguration[SaasDravezaAuthorizeOptions.Oauth2ClientSecret.Replace(".", ":")];
-            options.Endpoint = _appConfiguration[SaasDravezaAuthorizeOptions.Oauth2Endpoint.Replace(".", ":")];
+            // "Draveza:Oauth2:ClientId". A missing key keeps the constructor's default.
+            options.ClientId = _appConfiguration[SaasDravezaAuthorizeOptions.Oauth2ClientId.Replace(".", ":")] ?? options.ClientId;
+            options.ClientSecret = _appConfiguration[SaasDravezaAuthorizeOptions.Oauth2ClientSecret.Replace(".", ":")] ?? options.ClientSecret;
+            options.Endpoint = _appConfiguration[SaasDravezaAuthorizeOptions.Oauth2Endpoint.Replace(".", ":")] ?? options.Endpoint;
         }
     }
 }

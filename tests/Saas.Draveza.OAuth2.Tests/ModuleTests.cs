@@ -45,5 +45,16 @@ namespace Saas.Draveza.OAuth2.Tests
             Assert.Equal("auth.example:8443", options.Endpoint);
             Assert.IsType<DravezaAuthorizeService>(bootstrapper.IocManager.Resolve<IDravezaAuthorizeService>());
         }
+
+        [Fact]
+        public void Startup_keeps_the_AppSettings_values_for_keys_missing_from_configuration()
+        {
+            using var bootstrapper = Boot(null, null, null);
+
+            var options = bootstrapper.IocManager.Resolve<SaasDravezaAuthorizeOptions>();
+            Assert.Equal("app-client", options.ClientId);
+            Assert.Equal("app-secret", options.ClientSecret);
+            Assert.Equal("app.example:8443", options.Endpoint);
+        }
     }
 }
