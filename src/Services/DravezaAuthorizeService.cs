@@ -82,7 +82,7 @@ namespace Saas.Draveza.OAuth2.Services
                 }
 
             }
-            catch (TaskCanceledException ex) when (ex.CancellationToken.IsCancellationRequested)
+            catch (TaskCanceledException ex) when (!(ex.InnerException is TimeoutException))
             {
                 throw new Exception("Caih认证 获取用户信息 请求被取消。");
             }
@@ -127,7 +127,7 @@ namespace Saas.Draveza.OAuth2.Services
                 }
 
             }
-            catch (TaskCanceledException ex) when (ex.CancellationToken.IsCancellationRequested)
+            catch (TaskCanceledException ex) when (!(ex.InnerException is TimeoutException))
             {
                 throw new Exception("Caih认证 获取访问令牌 请求被取消。");
             }
@@ -172,7 +172,7 @@ namespace Saas.Draveza.OAuth2.Services
                 }
 
             }
-            catch (TaskCanceledException ex) when (ex.CancellationToken.IsCancellationRequested)
+            catch (TaskCanceledException ex) when (!(ex.InnerException is TimeoutException))
             {
                 throw new Exception("Caih认证 刷新令牌 请求被取消。");
             }
