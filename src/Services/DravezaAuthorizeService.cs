@@ -73,8 +73,7 @@ namespace Saas.Draveza.OAuth2.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var userDto = JsonConvert.DeserializeObject<UserMeDto>(await response.Content.ReadAsStringAsync());
-                    return userDto;
+                    return JsonConvert.DeserializeObject<UserMeDto>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -117,9 +116,7 @@ namespace Saas.Draveza.OAuth2.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var tokenData = JsonConvert.DeserializeObject<OauthTokenDto>(await response.Content.ReadAsStringAsync());
-
-                    return tokenData;
+                    return JsonConvert.DeserializeObject<OauthTokenDto>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
@@ -162,9 +159,7 @@ namespace Saas.Draveza.OAuth2.Services
 
                 if (response.IsSuccessStatusCode)
                 {
-                    var tokenData = JsonConvert.DeserializeObject<OauthTokenDto>(await response.Content.ReadAsStringAsync());
-
-                    return tokenData;
+                    return JsonConvert.DeserializeObject<OauthTokenDto>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
