@@ -99,7 +99,7 @@ namespace Saas.Draveza.OAuth2.Services
         {
             // These go out as an application/x-www-form-urlencoded POST body, so the client secret
             // never appears in the URL.
-            var queryList = new List<KeyValuePair<string, string>>()
+            var formFields = new List<KeyValuePair<string, string>>()
             {
                 new KeyValuePair<string, string>("client_id",ClientId),
                 new KeyValuePair<string, string>("client_secret",ClientSecret),
@@ -108,7 +108,7 @@ namespace Saas.Draveza.OAuth2.Services
             };
             try
             {
-                var content = new FormUrlEncodedContent(queryList);
+                var content = new FormUrlEncodedContent(formFields);
 
                 // Errors are wrapped as in GetUserDataAsync: a non-2xx status, cancellation or
                 // unparsable JSON all surface as a plain Exception with a prefixed message.
